@@ -14,12 +14,12 @@ namespace PRISAREN
 
         public Bitmap Resize(int width, int height)
         {
-            using (var magick = new MagickImage(_image))
+            using (var magick = new ImageMagick.Factories.MagickImageFactory().Create(_image))
             {
                 magick.Quality = 100;
                 // Magick.NET keeps aspect ratio by default, so the result may be smaller than one
                 // requested side.
-                magick.Resize(width, height);
+                magick.Resize((uint)width, (uint)height);
                 // The bitmap is copied out before the Magick image is disposed.
                 return magick.ToBitmap();
             }
