@@ -14,7 +14,7 @@ namespace PRISAREN
     {
         public Bitmap ReadDds(Stream stream)
         {
-            // The format is detected from the stream content, so both readers behave the same.
+            // DDS has a signature, so the format is detected from the stream content.
             using (var image = new MagickImage(stream))
             {
                 return image.ToBitmap();
@@ -23,7 +23,8 @@ namespace PRISAREN
 
         public Bitmap ReadTga(Stream stream)
         {
-            using (var image = new MagickImage(stream))
+            // TGA has no signature, so ImageMagick is told the format.
+            using (var image = new MagickImage(stream, MagickFormat.Tga))
             {
                 return image.ToBitmap();
             }
