@@ -41,10 +41,8 @@ public class BitReader
                 throw new Exception(@"Cannot read needed count of the bits");
             }
 
-            // Shifts left per bit, so the first bit read ends up most significant; this order is
-            // the reverse of ReadInt32.
-            result <<= 1;
-            result |= (uint)v;
+            // The first bit read lands at bit 0, as in ReadInt32.
+            result |= (uint)v << i;
         }
 
         return result;

@@ -15,6 +15,11 @@ public class BitTests
         Assert.Equal(5, reader.ReadInt32(3));
         Assert.True(reader.ReadBool());
         Assert.Equal(300, reader.ReadInt32(9));
+        Assert.Equal(300u, new BitReader(writer.GetBytes()) { Position = 4 }.ReadUInt32(9));
+
+        var signed = new BitWriter();
+        signed.Write(-5, 32);
+        Assert.Equal(-5, new BitReader(signed.GetBytes()).ReadInt32(32));
 
         var fromInt = new BitReader(writer.result);
         Assert.Equal(1, fromInt.Read());
