@@ -142,5 +142,13 @@ public class OctetTests : IDisposable
         it = this.RoundTrip(it);
         Assert.Equal(new[] { 1000, 1003, 1003 }, it.addons.Select(a => a.id));
         Assert.Equal(new[] { 2, 3, 1 }, it.addons.Select(a => a.num_params));
+
+        it.AddAddon(1002);
+        it.AddAddon(1001);
+        Assert.Equal(new[] { 0, 0 }, it.addons.Skip(3).Select(a => a.param1));
+
+        var bare = new OctetManager().ReadOctet(this.manager.GenerateOctet(it));
+        bare.RemoveByDesc("CRITICAL");
+        Assert.Equal(5, bare.addons.Count);
     }
 }

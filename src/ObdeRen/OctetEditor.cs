@@ -208,12 +208,12 @@ namespace ObdeRen
                     // Non-ability types are written with exactly one parameter whatever the
                     // database says.
                     add.num_params = 1;
-                    if (add.type == ADDONTYPE.attack_speed)
+                    if (add.type == ADDONTYPE.attack_speed && param1 > -1)
                     {
                         // If you want represent 15.1% you must multiply 15.1 * 20 then round it
                         add.param1 = (int)Math.Round(param1 * 20);
                     }
-                    else if (add.type == ADDONTYPE.floated)
+                    else if (add.type == ADDONTYPE.floated && param1 > -1)
                     {
                         // If you want represent 17.569% you must multiply 17.569 * 100 then round it
                         add.param1 = (int)Math.Round(param1 * 100);
@@ -232,7 +232,7 @@ namespace ObdeRen
         {
             foreach (var add in addons)
             {
-                if (add.desc.ToLower().Contains(desc.ToLower()))
+                if (add.desc != null && add.desc.ToLower().Contains(desc.ToLower()))
                 {
                     // Removes every addon with this id, while addon_count drops by only one.
                     this.addons = addons.Where(val => val.id != add.id).ToList();
