@@ -55,6 +55,7 @@ public class HelperTests
     {
         Assert.Equal("Attack +{0}, rate {1:F2}%", Helpers.ConvertCStringToCompositeFormatting("Attack +%d, rate %.2f%%", out var count));
         Assert.Equal(2, count);
+        Assert.Equal("{0:F1} of {1}", Helpers.ConvertCStringToCompositeFormatting("%.1f of %d", out count));
     }
 
     [Fact]

@@ -23,9 +23,8 @@ namespace PRISAREN
             var varCount = 0;
             if (str.Contains("%d"))
             {
-                // Every %d is numbered before any %.Nf, so mixed order shifts indices, e.g. "%.2f
-                // %d" becomes "{1:F2} {0}".
-                str = Regex.Replace(str, "%d", m => "{" + (varCount++) + "}");
+                // Any %.Nf is numbered with the %d in one pass, so "%.2f %d" becomes "{0:F2} {1}".
+                str = Regex.Replace(str, @"%d|%\.(\d+)f", m => "{" + (varCount++) + (m.Groups[1].Success ? ":F" + m.Groups[1] : "") + "}");
             }
 
             if (str.Contains("%."))
