@@ -311,7 +311,7 @@ namespace ObdeRen
 
         public ITEMDATA ReadOctet(string sOctet, ITEMTYPE item_type = ITEMTYPE.auto)
         {
-            return this.ReadOctet(Str2Hex(sOctet), item_type);
+            return this.ReadOctet(Hex2Bytes(sOctet), item_type);
         }
 
         public ITEMDATA ReadOctet(byte[] octet, ITEMTYPE item_type = ITEMTYPE.auto)
@@ -554,7 +554,7 @@ namespace ObdeRen
             return addon;
         }
 
-        static byte[] Str2Hex(string str)
+        static byte[] Hex2Bytes(string str)
         {
             // An odd trailing character is ignored; non-hex pairs throw.
             byte[] res = new byte[str.Length / 2];
