@@ -242,17 +242,16 @@ namespace ObdeRen
 
         }
 
-        public void ReplaceAddon(int old, int n)
+        public void ReplaceAddon(int old_id, int new_id)
         {
             ADDON[] a = new ADDON[addons.Count];
             for (int i = 0; i < addons.Count; i++)
             {
-                if (addons[i].id == old)
+                if (addons[i].id == old_id)
                 {
-                    ADDON add = new ADDON();
                     // Takes the database entry as is, so parameters of the replaced addon are not
                     // carried over.
-                    add = AddonsDB[n];
+                    ADDON add = AddonsDB[new_id];
                     add.MakeData();
                     a[i] = add;
                 }
