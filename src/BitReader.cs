@@ -74,8 +74,7 @@ public class BitReader
     public bool ReadBool()
     {
         // Past the end Read returns -1, so this yields false instead of throwing.
-        var result = (this.Read() == 1);
-        return result;
+        return this.Read() == 1;
     }
 
     public int Read()

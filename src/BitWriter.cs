@@ -30,8 +30,7 @@ public class BitWriter
     {
         for (var i = 0; i < bitCount; i++)
         {
-            var v = ((value & (1 << i)) != 0) ? 1 : 0;
-            if (v == 1)
+            if ((value & (1 << i)) != 0)
             {
                 // A Position of 32 or more shifts by Position mod 32 in C#, so such writes land on
                 // low bits again.
