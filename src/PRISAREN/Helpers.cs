@@ -21,16 +21,9 @@ namespace PRISAREN
             var str = s.Replace("%%", "%");
 
             var varCount = 0;
-            if (str.Contains("%d"))
-            {
-                // Any %.Nf is numbered with the %d in one pass, so "%.2f %d" becomes "{0:F2} {1}".
-                str = Regex.Replace(str, @"%d|%\.(\d+)f", m => "{" + (varCount++) + (m.Groups[1].Success ? ":F" + m.Groups[1] : "") + "}");
-            }
-
-            if (str.Contains("%."))
-            {
-                str = Regex.Replace(str, @"%\.(\d+)f", m => "{" + (varCount++) + ":F" + m.Groups[1] + "}");
-            }
+            // %d and %.Nf are numbered in one pass, in the order they appear, so "%.2f %d" becomes
+            // "{0:F2} {1}".
+            str = Regex.Replace(str, @"%d|%\.(\d+)f", m => "{" + (varCount++) + (m.Groups[1].Success ? ":F" + m.Groups[1] : "") + "}");
 
             _valCount = varCount;
             return str;
